@@ -1,0 +1,6 @@
+namespace BrasaRio
+{
+    public partial class FormUpdate : Form
+    {
+    }
+}
