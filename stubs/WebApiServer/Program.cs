@@ -45,6 +45,7 @@ namespace WebApiServer
         {
             string path = context.Request.Url.AbsolutePath;
             string name = Path.GetFileNameWithoutExtension(path);
+            string dir = Path.Combine(releaseDir, name);
             byte[] body = new byte[0];
             if (context.Request.HttpMethod == "POST" && path == "/Api/GetWeekTemperatureVersion")
             {
@@ -58,13 +59,12 @@ namespace WebApiServer
                 }
                 body = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(rtn));
             }
-            else if (context.Request.HttpMethod == "GET" && path == "/Download/" + name + ".zip" && Directory.Exists(Path.Combine(releaseDir, name)))
+            else if (context.Request.HttpMethod == "GET" && path == "/Download/" + name + ".zip" && Directory.Exists(dir))
             {
                 // 先寫入可定位的串流，本地標頭才會帶有大小
                 MemoryStream zip = new MemoryStream();
                 using (ZipOutputStream zipStream = new ZipOutputStream(zip))
                 {
-                    string dir = Path.Combine(releaseDir, name);
                     foreach (string file in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))
                     {
                         zipStream.PutNextEntry(new ZipEntry(name + "/" + file.Substring(dir.Length + 1)));
