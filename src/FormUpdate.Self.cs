@@ -113,9 +113,7 @@ namespace BrasaRio
                     if (fi.Directory.Exists == false)
                         fi.Directory.Create();
                     FileStream streamWriter = fi.Create();
-                    byte[] data = new byte[ZipStream.Length];
-                    ZipStream.Read(data, 0, data.Length);
-                    streamWriter.Write(data, 0, data.Length);
+                    ZipStream.CopyTo(streamWriter);
                     streamWriter.Close();
                 }
             }

@@ -66,7 +66,7 @@ namespace BrasaRio.Tests
         public void UpdateDownloadsUnzipsAndStarts()
         {
             RunUntilStarted();
-            Assert.True(File.Exists(Path.Combine(Exe, Exe + ".exe")));
+            Assert.Equal(File.ReadAllBytes(Path.Combine(release, Exe, Exe + ".exe")), File.ReadAllBytes(Path.Combine(Exe, Exe + ".exe")));
         }
 
         [Fact]

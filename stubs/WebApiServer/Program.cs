@@ -61,9 +61,8 @@ namespace WebApiServer
             }
             else if (context.Request.HttpMethod == "GET" && path == "/Download/" + name + ".zip" && Directory.Exists(dir))
             {
-                // 先寫入可定位的串流，本地標頭才會帶有大小
-                MemoryStream zip = new MemoryStream();
-                using (ZipOutputStream zipStream = new ZipOutputStream(zip))
+                // 直接寫入不可定位的回應串流，各項目的大小記在資料之後
+                using (ZipOutputStream zipStream = new ZipOutputStream(context.Response.OutputStream) { IsStreamOwner = false })
                 {
                     foreach (string file in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))
                     {
@@ -72,7 +71,6 @@ namespace WebApiServer
                         zipStream.Write(data, 0, data.Length);
                     }
                 }
-                body = zip.ToArray();
             }
             else
                 context.Response.StatusCode = 404;
