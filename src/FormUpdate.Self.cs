@@ -69,7 +69,7 @@ namespace BrasaRio
                 intCurrSize = 0;
 
                 intTempSize = 0;
-                FileStream DestinationStream = new FileStream(zipName  + ".zip", FileMode.Create, FileAccess.Write);
+                using FileStream DestinationStream = new FileStream(zipName  + ".zip", FileMode.Create, FileAccess.Write);
                 do
                 {
                     intTempSize = stream.Read(buffer, 0, buffer.Length);
@@ -101,7 +101,7 @@ namespace BrasaRio
             if (!baseDir.EndsWith(Path.DirectorySeparatorChar.ToString()))
                 baseDir += Path.DirectorySeparatorChar;
             var stream1 = File.Open(zipFileName, FileMode.Open);
-            ZipInputStream ZipStream = new ZipInputStream(stream1);
+            using ZipInputStream ZipStream = new ZipInputStream(stream1);
             while ((theEntry = ZipStream.GetNextEntry()) != null)
             {
                 if (theEntry.IsFile)
@@ -112,7 +112,7 @@ namespace BrasaRio
                     FileInfo fi = new FileInfo(entryPath);
                     if (fi.Directory.Exists == false)
                         fi.Directory.Create();
-                    FileStream streamWriter = fi.Create();
+                    using FileStream streamWriter = fi.Create();
                     ZipStream.CopyTo(streamWriter);
                     streamWriter.Close();
                 }
