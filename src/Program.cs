@@ -14,4 +14,16 @@ namespace BrasaRio
             Application.Run(new FormUpdate());
         }
     }
+
+    internal static class ApplicationConfiguration
+    {
+        public static void Initialize()
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+#if NET
+            Application.SetHighDpiMode(HighDpiMode.SystemAware);
+#endif
+        }
+    }
 }
