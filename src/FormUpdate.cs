@@ -29,7 +29,7 @@ namespace BrasaRio
             progressBar1.Visible = false;
         }
 
-        private void Form1_Load(object sender, EventArgs e)
+        private void FormUpdate_Load(object sender, EventArgs e)
         {
             apiServer = SysConf.WebApiServer;
             if (SysConf.ExecEnv == ExecEnvEnum.Test)
