@@ -56,16 +56,15 @@ namespace BrasaRio
                 dTotalBytes = stream.Length;
                 intCurrSize = 0;
 
-                intTempSize = 0;
                 using FileStream DestinationStream = new FileStream(zipName  + ".zip", FileMode.Create, FileAccess.Write);
                 do
                 {
                     intTempSize = stream.Read(buffer, 0, buffer.Length);
                     intCurrSize += intTempSize;
-                    int iTempProg = Convert.ToInt32(((double)intCurrSize / (double)dTotalBytes * 100.00));
+                    int iTempProg = Convert.ToInt32(intCurrSize / dTotalBytes * 100.00);
                     if (iTempProg > iProgress)
                     {
-                        iProgress = Convert.ToInt32(iTempProg);
+                        iProgress = iTempProg;
                         this.InvokeIfRequired(() =>
                         {
                             progressBar1.Value = iProgress;
@@ -88,8 +87,7 @@ namespace BrasaRio
             string baseDir = Path.GetFullPath(Environment.CurrentDirectory);
             if (!baseDir.EndsWith(Path.DirectorySeparatorChar.ToString()))
                 baseDir += Path.DirectorySeparatorChar;
-            var stream1 = File.Open(zipFileName, FileMode.Open);
-            using ZipInputStream ZipStream = new ZipInputStream(stream1);
+            using ZipInputStream ZipStream = new ZipInputStream(File.Open(zipFileName, FileMode.Open));
             while ((theEntry = ZipStream.GetNextEntry()) != null)
             {
                 if (theEntry.IsFile)
